@@ -97,6 +97,26 @@ namespace Lantevan.Lss.Common.Tests
             Assert.False(overlapped);
         }
 
+        [Fact]
+        public void AnEarlierRunFinishingDoesNotClearTheMarkOfALaterRun()
+        {
+            var timeout = TimeSpan.FromSeconds(1);
+            var clock = Stopwatch.StartNew();
+            var starts = new System.Collections.Concurrent.ConcurrentQueue<TimeSpan>();
+            using (new PeriodicalRunner(() =>
+            {
+                starts.Enqueue(clock.Elapsed);
+                Thread.Sleep(1500);
+            }, Period, timeout))
+            {
+                Assert.True(WaitFor(() => starts.Count >= 3));
+            }
+
+            // The first run ends while the second is still younger than the timeout.
+            var times = starts.ToArray();
+            Assert.True(times[2] - times[1] >= timeout - TimeSpan.FromMilliseconds(50));
+        }
+
         private sealed class CountingWorker : IPeriodicalRunner
         {
             private int runs;

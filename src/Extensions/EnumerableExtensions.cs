@@ -16,11 +16,13 @@ namespace Lantevan.Lss.Common.Extensions
             if (array == null) return string.Empty;
 
             var builder = new StringBuilder();
+            var first = true;
 
             foreach (var item in array)
             {
-                if (builder.Length > 0)
+                if (!first)
                     builder.Append(", ");
+                first = false;
                 builder.Append(item);
             }
 

@@ -15,6 +15,7 @@ namespace Lantevan.Lss.Common.PeriodicalRunners
         private readonly IPeriodicalRunner periodicalRunner;
         private readonly TimeSpan workTimeout;
         private readonly Timer timer;
+        private readonly object sync = new object();
         private DateTime? workStartedTime;
 
         public PeriodicalRunner(Action action, TimeSpan period, TimeSpan workTimeout)
@@ -51,19 +52,26 @@ namespace Lantevan.Lss.Common.PeriodicalRunners
         private void OnTimerTick(object state)
         {
             // Overlap guard: after workTimeout elapses a new tick starts work even if the earlier
-            // run is still going.
-            if (workStartedTime.HasValue)
+            // run is still going. The check and the mark are taken under one lock.
+            DateTime started;
+            lock (sync)
             {
-                var currentTime = DateTime.UtcNow;
-                var worked = currentTime - workStartedTime.Value;
-                if (worked < workTimeout)
+                if (workStartedTime.HasValue)
                 {
-                    return;
+                    var currentTime = DateTime.UtcNow;
+                    var worked = currentTime - workStartedTime.Value;
+                    if (worked < workTimeout)
+                    {
+                        return;
+                    }
                 }
+
+                started = DateTime.UtcNow;
+                workStartedTime = started;
             }
 
-            // The start mark is cleared in finally so a failed run does not block later ticks.
-            workStartedTime = DateTime.UtcNow;
+            // A run clears only its own start mark in finally, so a failed run does not block
+            // later ticks and an outlasted run does not clear the mark of a newer one.
             try
             {
                 periodicalRunner.DoWork();
@@ -75,7 +83,13 @@ namespace Lantevan.Lss.Common.PeriodicalRunners
             }
             finally
             {
-                workStartedTime = null;
+                lock (sync)
+                {
+                    if (workStartedTime == started)
+                    {
+                        workStartedTime = null;
+                    }
+                }
             }
         }
 
