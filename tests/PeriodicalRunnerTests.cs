@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
@@ -102,7 +103,7 @@ namespace Lantevan.Lss.Common.Tests
         {
             var timeout = TimeSpan.FromSeconds(1);
             var clock = Stopwatch.StartNew();
-            var starts = new System.Collections.Concurrent.ConcurrentQueue<TimeSpan>();
+            var starts = new ConcurrentQueue<TimeSpan>();
             using (new PeriodicalRunner(() =>
             {
                 starts.Enqueue(clock.Elapsed);
