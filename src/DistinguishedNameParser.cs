@@ -12,8 +12,8 @@ namespace Lantevan.Lss.Common
     /// </summary>
     public sealed class DistinguishedNameParser
     {
-        private const string DoubleQoutes = "\"\"";
-        private const string QouteSymbol = "\"";
+        private const string DoubleQuotes = "\"\"";
+        private const string QuoteSymbol = "\"";
 
         private static readonly X500DistinguishedNameFlags decodeFlag = X500DistinguishedNameFlags.UseNewLines;
         private static readonly string keyValueSeparator = "=";
@@ -71,11 +71,11 @@ namespace Lantevan.Lss.Common
         {
             // Strips one surrounding quote each side, then unescapes doubled quotes: "\"a\"\"b\""
             // becomes a"b.
-            if (rawValue.StartsWith(QouteSymbol))
+            if (rawValue.StartsWith(QuoteSymbol))
                 rawValue = rawValue.Substring(1);
-            if (rawValue.EndsWith(QouteSymbol))
+            if (rawValue.EndsWith(QuoteSymbol))
                 rawValue = rawValue.Substring(0, rawValue.Length - 1);
-            return rawValue.Replace(DoubleQoutes, QouteSymbol);
+            return rawValue.Replace(DoubleQuotes, QuoteSymbol);
         }
 
         private string Decode(X500DistinguishedName distinguishedName)
