@@ -46,12 +46,9 @@ namespace Lantevan.Lss.Common.Extensions
         /// </summary>
         public static bool HasDigitalSignatureKeyUsage(this X509Certificate2 certificate)
         {
-            var keyStorageFlags =
-                certificate.Extensions
-                           .OfType<X509KeyUsageExtension>()
-                           .Any(x => x.KeyUsages.ContainsFlag(X509KeyUsageFlags.DigitalSignature));
-
-            return keyStorageFlags;
+            return certificate.Extensions
+                              .OfType<X509KeyUsageExtension>()
+                              .Any(x => x.KeyUsages.ContainsFlag(X509KeyUsageFlags.DigitalSignature));
         }
 
         public static bool IsValid(this X509Certificate2 certificate)
