@@ -29,8 +29,7 @@ namespace Lantevan.Lss.Common
 
             var dnValues = GetValues(dn);
 
-            var result = string.Join(", ", dnValues.ToArray());
-            return result;
+            return string.Join(", ", dnValues.ToArray());
         }
 
         public string GetCommonName(string distinguishedName)
@@ -86,8 +85,7 @@ namespace Lantevan.Lss.Common
         private IList<KeyValuePair<string, string>> GetKeyValuePairs(X500DistinguishedName x500DistinguishedName)
         {
             var decoded = Decode(x500DistinguishedName);
-            var keyValues = ParseKeyValuePairs(decoded);
-            return keyValues;
+            return ParseKeyValuePairs(decoded);
         }
 
         private IList<string> GetValues(X500DistinguishedName distinguishedName)
@@ -104,12 +102,9 @@ namespace Lantevan.Lss.Common
             // separator.
             var pairs = decodedDistinguishedName.Split(new[] {pairSeparator}, StringSplitOptions.RemoveEmptyEntries);
 
-            var result =
-                pairs.Select(x => x.Trim())
-                     .Select(x => ParsePair(x))
-                     .ToList();
-
-            return result;
+            return pairs.Select(x => x.Trim())
+                        .Select(x => ParsePair(x))
+                        .ToList();
         }
     }
 }

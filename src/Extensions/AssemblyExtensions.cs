@@ -40,8 +40,7 @@ namespace Lantevan.Lss.Common.Extensions
         {
             // Cast of a null FirstOrDefault to a reference type yields null; T must be the
             // attribute type queried.
-            var value = (T) assembly.GetCustomAttributes(typeof (T), false).FirstOrDefault();
-            return value;
+            return (T) assembly.GetCustomAttributes(typeof (T), false).FirstOrDefault();
         }
     }
 }

@@ -92,9 +92,7 @@ namespace Lantevan.Lss.Common.Extensions
                     };
 
             var serializer = new JavaScriptSerializer();
-            var jsonResult = serializer.Serialize(jsonCertificate);
-
-            return jsonResult;
+            return serializer.Serialize(jsonCertificate);
         }
     }
 }
